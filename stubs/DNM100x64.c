@@ -6,7 +6,7 @@
 #include <string.h>
 
 typedef struct { uint8_t mac, type; uint16_t in, out, epr; } row_t;
-static row_t list[320];  /* the scan list; it, master and baud are the EEPROM */
+static row_t list[320];  /* the scan list: EEPROM, as are master and baud */
 static int n, active, attr_count;
 static uint8_t master, baud, in_area[512], out_area[512];
 static uint8_t on[64], found[64], state[64];  /* by MAC; state: 0 stopped, 1 running, 2 paused */
@@ -156,7 +156,6 @@ CALL(SearchSpecificDevice, uint16_t count, uint8_t *macs)
 }
 
 CALL(SearchAllDevices) { BOARD() memcpy(found, on, 64); return 0; }
-
 CALL(IsSearchOK) { BOARD() return 0; }
 
 CALL(GetSearchedDevices, uint16_t *count, uint8_t *macs, uint8_t *t, uint16_t *i, uint16_t *o)
@@ -189,7 +188,6 @@ CALL(WriteOutputData, uint8_t m, uint8_t t, uint16_t len, uint8_t *data)
 }
 
 CALL(ReadbackOutputData, uint8_t m, uint8_t t, uint16_t *len, uint8_t *data) { CONN(m, t) memcpy(data, out_area + offset(r, 1), *len = r->out); return 0; }
-
 CALL(ReadInputData, uint8_t m, uint8_t t, uint16_t *len, uint8_t *data) { CONN(m, t) echo(); memcpy(data, in_area + offset(r, 0), *len = r->in); return 0; }
 
 CALL(ReadInputArea, uint16_t at, uint16_t len, uint8_t *data) { AREA(at, len) echo(); memcpy(data, in_area + at, len); return 0; }

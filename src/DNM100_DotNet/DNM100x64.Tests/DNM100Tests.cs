@@ -5,7 +5,7 @@ using static Xunit.Assert;
 
 namespace DNM100x64_DotNet.Tests
 {
-    // slaves.runsettings: MAC 1 has 4 input and 2 output bytes, MAC 2 has 3 and 6; MAC 9 is off the network.
+    // slaves.runsettings: MAC 1 has 4 input and 2 output bytes, MAC 2 has 3 and 6; MAC 9 is absent.
     public class DNM100Tests
     {
         readonly byte[] macs = new byte[320], types = new byte[320], data = new byte[80];
@@ -88,11 +88,11 @@ namespace DNM100x64_DotNet.Tests
         [Fact]
         public void ScanListCallsAnswerTheirErrors()
         {
-            Equal(new uint[] { 1050, 1053, 1057, 1058, 1052, 1105, 1103, 1059, 0, 1058 }, new[] { DNM100_AddDevice(0, 64, 0),
-                DNM100_AddDevice(0, 0, 0), DNM100_AddDevice(0, 1, 0), DNM100_StartDevice(0, 3),
+            Equal(new uint[] { 1050, 1050, 1053, 1057, 1058, 1052, 1105, 1103, 1059, 0, 1058 }, new[] { DNM100_AddDevice(0, 64, 0),
+                DNM100_SearchSpecificDevice(0, 1, new byte[] { 64 }), DNM100_AddDevice(0, 0, 0), DNM100_AddDevice(0, 1, 0), DNM100_StartDevice(0, 3),
                 DNM100_AddIOConnection(0, 1, 5, 1, 1, 0), DNM100_AddIOConnection(0, 1, 1, 1, 1, 0), DNM100_RemoveIOConnection(0, 1, 3),
                 DNM100_AddIOConnection(0, 1, 2, 506, 0, 0), DNM100_AddIOConnection(0, 1, 2, 505, 504, 0),
-                DNM100_ImportEEPROM(0, 2, new byte[] { 1, 5 }, new byte[] { 0, 1 }, ins, outs, eprs) });
+                DNM100_ImportEEPROM(0, 3, new byte[] { 1, 5, 2 }, new byte[] { 0, 1, 0 }, ins, outs, eprs) });
             Equal("1:0:0:0", ScanList());
         }
 
@@ -106,7 +106,7 @@ namespace DNM100x64_DotNet.Tests
             Equal(new byte[] { 9, 9, 9, 6, 7, 8 }, Data);
             Ok(DNM100_ReadInputArea(0, 0, len = 7, data));
             Equal(new byte[] { 1, 2, 0, 0, 3, 4, 5 }, Data);
-            Ok(DNM100_ResumeIOConnection(0, 2), DNM100_ReadInputData(0, 2, 1, ref len, data));
+            Ok(DNM100_ResumeIOConnection(0, 2), DNM100_ReadInputArea(0, 4, len = 3, data));
             Equal(new byte[] { 9, 9, 9 }, Data);
         }
 
